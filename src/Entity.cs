@@ -5,13 +5,23 @@
 // lost if the code is regenerated.
 //===============================================================
 
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmSchemaAttribute()]
+
+// Relationship Metadata
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipAttribute("northwindModel", "FK_Products_CategoryID_CategoryID", "Categories", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(testlinq.Categories), "Products", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Products))]
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipAttribute("northwindModel", "CustomerCustomerDemo", "CustomerDemographics", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.CustomerDemographics), "Customers", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Customers))]
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipAttribute("northwindModel", "FK_Orders_CustomerID_CustomerID", "Customers", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(testlinq.Customers), "Orders", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Orders))]
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipAttribute("northwindModel", "FK_Employees_ReportsTo_EmployeeID", "Employees", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(testlinq.Employees), "Employees1", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Employees))]
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipAttribute("northwindModel", "FK_Orders_EmployeeID_EmployeeID", "Employees", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.ZeroOrOne, typeof(testlinq.Employees), "Orders", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Orders))]
+[assembly: global::System.Data.Entity.Core.Objects.DataClasses.EdmRelationshipAttribute("northwindModel", "EmployeeTerritories", "Employees", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Employees), "Territories", global::System.Data.Entity.Core.Metadata.Edm.RelationshipMultiplicity.Many, typeof(testlinq.Territories))]
+
 namespace testlinq
 {
     using System;
     using System.ComponentModel;
-    using System.Data.EntityClient;
-    using System.Data.Objects;
-    using System.Data.Objects.DataClasses;
+    using System.Data.Entity.Core.EntityClient;
+    using System.Data.Entity.Core.Objects;
+    using System.Data.Entity.Core.Objects.DataClasses;
     using System.Runtime.Serialization;
     using System.Xml.Serialization;
     
@@ -26,17 +36,17 @@ namespace testlinq
         /// Each query field starts null and is filled on first read of its property, then reused
         /// for the life of this context.
         /// </summary>
-        private global::System.Data.Objects.ObjectQuery<Categories> _Categories;
-        private global::System.Data.Objects.ObjectQuery<CustomerDemographics> _CustomerDemographics;
-        private global::System.Data.Objects.ObjectQuery<Customers> _Customers;
-        private global::System.Data.Objects.ObjectQuery<Employees> _Employees;
-        private global::System.Data.Objects.ObjectQuery<Order_Details> _Order_Details;
-        private global::System.Data.Objects.ObjectQuery<Orders> _Orders;
-        private global::System.Data.Objects.ObjectQuery<Products> _Products;
-        private global::System.Data.Objects.ObjectQuery<Region> _Region;
-        private global::System.Data.Objects.ObjectQuery<Shippers> _Shippers;
-        private global::System.Data.Objects.ObjectQuery<Suppliers> _Suppliers;
-        private global::System.Data.Objects.ObjectQuery<Territories> _Territories;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Categories> _Categories;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<CustomerDemographics> _CustomerDemographics;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Customers> _Customers;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Employees> _Employees;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Order_Details> _Order_Details;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Orders> _Orders;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Products> _Products;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Region> _Region;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Shippers> _Shippers;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Suppliers> _Suppliers;
+        private global::System.Data.Entity.Core.Objects.ObjectQuery<Territories> _Territories;
 
         #endregion
         #region Constructors
@@ -69,7 +79,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Categories> Categories
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Categories> Categories
         {
             get
             {
@@ -91,7 +101,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<CustomerDemographics> CustomerDemographics
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<CustomerDemographics> CustomerDemographics
         {
             get
             {
@@ -108,7 +118,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Customers> Customers
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Customers> Customers
         {
             get
             {
@@ -125,7 +135,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Employees> Employees
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Employees> Employees
         {
             get
             {
@@ -142,7 +152,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Order_Details> Order_Details
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Order_Details> Order_Details
         {
             get
             {
@@ -159,7 +169,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Orders> Orders
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Orders> Orders
         {
             get
             {
@@ -176,7 +186,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Products> Products
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Products> Products
         {
             get
             {
@@ -193,7 +203,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Region> Region
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Region> Region
         {
             get
             {
@@ -209,7 +219,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Shippers> Shippers
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Shippers> Shippers
         {
             get
             {
@@ -226,7 +236,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Suppliers> Suppliers
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Suppliers> Suppliers
         {
             get
             {
@@ -243,7 +253,7 @@ namespace testlinq
         /// <summary>
         /// No Metadata Documentation available.
         /// </summary>
-        public global::System.Data.Objects.ObjectQuery<Territories> Territories
+        public global::System.Data.Entity.Core.Objects.ObjectQuery<Territories> Territories
         {
             get
             {
@@ -1422,6 +1432,257 @@ namespace testlinq
                 }
             }
         }
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Order_Details")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Order_Details : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long OrderID
+        {
+            get
+            {
+                return _OrderID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("OrderID");
+                this._OrderID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("OrderID");
+            }
+        }
+        private long _OrderID;
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long ProductID
+        {
+            get
+            {
+                return _ProductID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("ProductID");
+                this._ProductID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("ProductID");
+            }
+        }
+        private long _ProductID;
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Orders")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Orders : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long OrderID
+        {
+            get
+            {
+                return _OrderID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("OrderID");
+                this._OrderID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("OrderID");
+            }
+        }
+        private long _OrderID;
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Products")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Products : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long ProductID
+        {
+            get
+            {
+                return _ProductID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("ProductID");
+                this._ProductID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("ProductID");
+            }
+        }
+        private long _ProductID;
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Region")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Region : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long RegionID
+        {
+            get
+            {
+                return _RegionID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("RegionID");
+                this._RegionID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("RegionID");
+            }
+        }
+        private long _RegionID;
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Shippers")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Shippers : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long ShipperID
+        {
+            get
+            {
+                return _ShipperID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("ShipperID");
+                this._ShipperID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("ShipperID");
+            }
+        }
+        private long _ShipperID;
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Suppliers")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Suppliers : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public long SupplierID
+        {
+            get
+            {
+                return _SupplierID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("SupplierID");
+                this._SupplierID = StructuralObject.SetValidValue(value);
+                this.ReportPropertyChanged("SupplierID");
+            }
+        }
+        private long _SupplierID;
+
+        #endregion
+    }
+    
+    /// <summary>
+    /// No Metadata Documentation available.
+    /// </summary>
+    [EdmEntityTypeAttribute(NamespaceName="northwindModel", Name="Territories")]
+    [Serializable()]
+    [DataContractAttribute(IsReference=true)]
+    public class Territories : EntityObject
+    {
+        #region Primitive Properties
+    
+        /// <summary>
+        /// No Metadata Documentation available.
+        /// </summary>
+        [EdmScalarPropertyAttribute(EntityKeyProperty=true, IsNullable=false)]
+        [DataMemberAttribute()]
+        public string TerritoryID
+        {
+            get
+            {
+                return _TerritoryID;
+            }
+            set
+            {
+                this.ReportPropertyChanging("TerritoryID");
+                this._TerritoryID = StructuralObject.SetValidValue(value, false);
+                this.ReportPropertyChanged("TerritoryID");
+            }
+        }
+        private string _TerritoryID;
 
         #endregion
     }
